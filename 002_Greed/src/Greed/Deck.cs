@@ -145,15 +145,15 @@ namespace Greed
             switch (typeVal)
             {
                 case 1 /* Low */: 
-                    specialCards[(int)CardType.Multiply]         = new uint[] { 2, 1, 4, 0 }[val] * players;
-                    specialCards[(int)CardType.Divide]           = new uint[] { 2, 1, 3, 0 }[val] * players;
+                    specialCards[(int)CardType.TimesTwo]         = new uint[] { 2, 1, 4, 0 }[val] * players;
+                    specialCards[(int)CardType.TimesFour]        = new uint[] { 2, 1, 3, 0 }[val] * players;
                     break;
                 case 2 /* High */ :
-                    specialCards[(int)CardType.Divide]           = new uint[] { 4, 2, 6, 0 }[val] * players;
+                    specialCards[(int)CardType.TimesFour]        = new uint[] { 4, 2, 6, 0 }[val] * players;
                     break;
                 default :
                     // Both the default setting and setting 3 give multiply cards only.
-                    specialCards[(int)CardType.Multiply]         = new uint[] { 4, 2, 8, 0 }[val] * players; 
+                    specialCards[(int)CardType.TimesTwo]         = new uint[] { 4, 2, 8, 0 }[val] * players; 
                     break;
             }
 
@@ -165,14 +165,14 @@ namespace Greed
             switch (typeVal)
             {
                 case 1: 
-                    specialCards[(int)CardType.Add]              = new uint[] { 2, 1, 4, 0 }[val] * players;
-                    specialCards[(int)CardType.Subtract]         = new uint[] { 2, 1, 3, 0 }[val] * players;
+                    specialCards[(int)CardType.DivideTwo]        = new uint[] { 2, 1, 4, 0 }[val] * players;
+                    specialCards[(int)CardType.DivideFour]       = new uint[] { 2, 1, 3, 0 }[val] * players;
                     break;
                 case 2:
-                    specialCards[(int)CardType.Subtract]         = new uint[] { 4, 2, 6, 0 }[val] * players;
+                    specialCards[(int)CardType.DivideFour]       = new uint[] { 4, 2, 6, 0 }[val] * players;
                     break;
                 default:
-                    specialCards[(int)CardType.Add]              = new uint[] { 4, 2, 8, 0 }[val] * players;
+                    specialCards[(int)CardType.DivideTwo]        = new uint[] { 4, 2, 8, 0 }[val] * players;
                     break;
             }
 
@@ -181,29 +181,29 @@ namespace Greed
             switch (typeVal)
             {
                 case 1:
-                    specialCards[(int)CardType.Plus_Minus]       = new uint[] { 2, 1, 4, 0 }[val] * players;
+                    specialCards[(int)CardType.JokerChest]       = new uint[] { 2, 1, 4, 0 }[val] * players;
                     break;
                 case 2:
-                    specialCards[(int)CardType.Sub_Add]          = new uint[] { 2, 1, 4, 0 }[val] * players;
+                    specialCards[(int)CardType.Shield]           = new uint[] { 2, 1, 4, 0 }[val] * players;
                     break;
                 case 3:
-                    specialCards[(int)CardType.Half]             = new uint[] { 2, 1, 4, 0 }[val] * players;
+                    specialCards[(int)CardType.JokerMultiplier]  = new uint[] { 2, 1, 4, 0 }[val] * players;
                     break;
                 default:
-                    specialCards[(int)CardType.Double]           = new uint[] { 2, 1, 4, 0 }[val] * players;
+                    specialCards[(int)CardType.Joker]            = new uint[] { 2, 1, 4, 0 }[val] * players;
                     break;
             }
 
             ind = 12; val = ((int)archetype & ((int)mask << ind)) >>> ind;
             // These tables start at zero, so an archetype without these bits adds none of these
             // cards, unlike the tables above.
-            specialCards[(int)CardType.Skip]                     = new uint[] { 0, 2, 1, 4 }[val] * players;
+            specialCards[(int)CardType.Chest]                    = new uint[] { 0, 2, 1, 4 }[val] * players;
 
             ind = 20; val = ((int)archetype & ((int)mask << ind)) >>> ind;
-            specialCards[(int)CardType.Jail]                     = new uint[] { 0, 2, 1, 4 }[val] * players;
+            specialCards[(int)CardType.Skip]                     = new uint[] { 0, 2, 1, 4 }[val] * players;
 
             ind = 22; val = ((int)archetype & ((int)mask << ind)) >>> ind;
-            specialCards[(int)CardType.Reverse]                  = new uint[] { 0, 2, 1, 4 }[val] * players;
+            specialCards[(int)CardType.AntiJoker]                = new uint[] { 0, 2, 1, 4 }[val] * players;
 
             return new
                 Deck

@@ -297,7 +297,7 @@ namespace Greed.GUI
                             }
                             else
                             {
-                                double waitTime = 0.25 * MainGame.Config.AnimationSpeed;
+                                waitTime = 0.25 * MainGame.Config.AnimationSpeed;
                                 MainGame.AddCutscene(activePile[activePile.Count - 1].Fling(discardPileLocation, 0, waitTime));
                                 MainGame.AddCutscene(SwapToDiscard(displayCard));
                             }
@@ -315,7 +315,7 @@ namespace Greed.GUI
                             }
                             else
                             {
-                                double waitTime = 0.25 * MainGame.Config.AnimationSpeed;
+                                waitTime = 0.25 * MainGame.Config.AnimationSpeed;
                                 MainGame.AddCutscene(displayCard.Fling(discardPileLocation, 0, waitTime));
                                 MainGame.AddCutscene(SwapToDiscard(displayCard));
                             }

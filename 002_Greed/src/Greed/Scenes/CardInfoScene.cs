@@ -3,16 +3,15 @@ namespace	Greed.Scenes
 	using System;
 	using System.Collections.Generic;
 
-	using GUI;
+	using TextEffect = GUI.TextEffect;
 
 	using Main;
-	using Main.Engine;
+	using IScene = Main.Engine.IScene;
 
 	using Microsoft.Xna.Framework;
 
 	using static Main.FontFiles;
 	using static Main.MainGame;
-	using static Main.MainGame.Config;
 
 	using Props = Greed_Source.Properties.Strings;
 
@@ -32,6 +31,7 @@ namespace	Greed.Scenes
 		private PageSet pageSet;
 		private int listStart, listEnd;
 		private int pages;
+		private static float UiScale => Config.UiScale;
 		#endregion
 
 		public CardInfoScene()

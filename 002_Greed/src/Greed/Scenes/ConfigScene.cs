@@ -5,7 +5,7 @@ using Main.Engine;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Greed.GUI;
-using Greed_Source;
+using Properties = Greed_Source.Properties;
 
 namespace Greed.Scenes
 {

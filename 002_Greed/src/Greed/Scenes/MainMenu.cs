@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Greed.AI;
 using Greed.GUI;
 using Greed_Source.Properties;
 using Main;

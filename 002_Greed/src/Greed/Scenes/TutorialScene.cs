@@ -1,5 +1,5 @@
 using Greed.GUI;
-using Greed_Source;
+using Properties = Greed_Source.Properties;
 using Main;
 using Main.Engine;
 using Microsoft.Xna.Framework;
@@ -288,7 +288,7 @@ namespace Greed.Scenes
             while (timer < time)
             {
                 timer += MainGame.DeltaTime;
-                message.x = (int)startX.Lerp(endX, timer, time);
+                message.x = (int)Extentions.Lerp(startX, endX, timer, time);
                 yield return CutsceneInstruccion.WaitForFrame;
             }
             message.x = (int)endX;
@@ -323,7 +323,7 @@ namespace Greed.Scenes
             while (timer < time)
             {
                 timer += MainGame.DeltaTime;
-                message.x = (int)startX.Lerp(endX, timer, time);
+                message.x = (int)Extentions.Lerp(startX, endX, timer, time);
                 yield return CutsceneInstruccion.WaitForFrame;
             }
             message.x = (int)endX;
@@ -513,8 +513,8 @@ namespace Greed.Scenes
             while (timer < time)
             {
                 timer += MainGame.DeltaTime;
-                visualEffect.x = (int)startX.Lerp(endX, timer, time);
-                visualEffect.y = (int)startY.Lerp(endY, timer, time);
+                visualEffect.x = (int)Extentions.Lerp(startX, endX, timer, time);
+                visualEffect.y = (int)Extentions.Lerp(startY, endY, timer, time);
                 yield return CutsceneInstruccion.WaitForFrame;
             }
 
@@ -543,8 +543,8 @@ namespace Greed.Scenes
             while (timer < time)
             {
                 timer += MainGame.DeltaTime;
-                visualEffect.x = (int)startX.Lerp(endX, timer, time);
-                visualEffect.y = (int)startY.Lerp(endY, timer, time);
+                visualEffect.x = (int)Extentions.Lerp(startX, endX, timer, time);
+                visualEffect.y = (int)Extentions.Lerp(startY, endY, timer, time);
                 yield return CutsceneInstruccion.WaitForFrame;
             }
 
@@ -603,7 +603,7 @@ namespace Greed.Scenes
             //Tutorial text box
             drawList.Add(tutorialCard);
             // The text is drawn after tutorialCard so it sits on top of the enlarged card face.
-            MainGame.DrawString(tutorialTextRect, tutorialText, drawList, FontFiles.Tutorials);
+            MainGame.DrawString(tutorialTextRect, tutorialText, drawList, FontFiles.Tutorials, MainGame.ALIGN_LEFT, MainGame.ALIGN_UP);
             drawList.Add(tutorialTitle);
         }
 
