@@ -34,9 +34,10 @@ namespace Greed_Source
         private Theme _gameTheme;
 
         /// <summary>
-        /// The settings and the log live in a folder of the user's local application data.
+        /// The settings and the log live in a folder of the user's local application data, which
+        /// is created when missing, since otherwise its path would come back empty.
         /// </summary>
-        private static string DataFolder => System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "Greed");
+        private static string DataFolder => System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.Create), "Greed");
 
         public override string LogFilePath { get => System.IO.Path.Combine(DataFolder, "log.txt"); }
 
