@@ -97,6 +97,19 @@ namespace Greed.Tests
             Frames(1);
         }
 
+        /// <summary>True once no cutscene or scene change is under way.</summary>
+        public static bool Idle =>
+            Field<System.Collections.IList>(game, "cutscenes", typeof(MainGame)).Count == 0 && !Field<bool>(game, "transitioning", typeof(MainGame));
+
+        /// <summary>Clicks card index of the start menu's menu once it is dealt.</summary>
+        public static void ClickMenu(int menu, int index)
+        {
+            var m = WaitForScene<Greed.Scenes.MainMenu>();
+            Until(() => Field<int>(m, "activeMenu") == menu && Idle);
+            var card = Field<System.Collections.Generic.List<CardDisplay>>(m, "cardButtons")[index];
+            Click(new Point(card.X, card.Y));
+        }
+
         public static void Back()
         {
             Input.BackPending = true;
@@ -104,8 +117,8 @@ namespace Greed.Tests
             Frames(1);
         }
 
-        public static T Field<T>(object o, string name) =>
-            (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(o);
+        public static T Field<T>(object o, string name, Type type = null) =>
+            (T)(type ?? o.GetType()).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(o);
     }
 
     /// <summary>

@@ -253,7 +253,7 @@ namespace Greed.GUI
                                 case 1://gold
                                     MainGame.AddCutscene(ShowMessage(Properties.Strings.GameMsg_Chest));
                                     MainGame.AddCutscene(ScoreEffect(gameState.lastCard.number, -1, -1, true));
-                                    MainGame.AddCutscene(MultiplierEffect(gameState.lastCard.number, -1, -1, true));
+                                    MainGame.AddCutscene(MultiplierEffect(gameState.lastCard.extra, -1, -1, true));
                                     MainGame.AddCutscene(PlaySound(SoundFiles.Poob));
                                     MainGame.AddCutscene(displayCard.SetTextureOffset(1));
                                     MainGame.AddCutscene(Main.Cutscenes.Wait(waitTime));
@@ -350,7 +350,7 @@ namespace Greed.GUI
                         if (gameState.lastCard.state == 1)
                         {
                             MainGame.AddCutscene(ScoreEffect(gameState.lastCard.number, jokerLocation.X, jokerLocation.Y, true));
-                            MainGame.AddCutscene(MultiplierEffect(gameState.lastCard.number, jokerLocation.X, jokerLocation.Y, true));
+                            MainGame.AddCutscene(MultiplierEffect(gameState.lastCard.extra, jokerLocation.X, jokerLocation.Y, true));
                             MainGame.AddCutscene(jokerPile[0].SetTextureOffset(1));
                             MainGame.AddCutscene(ShowMessage(Properties.Strings.GameMsg_Stored, false, SoundFiles.Poob));
                             DiscardActivePile();
@@ -360,7 +360,7 @@ namespace Greed.GUI
                             MainGame.AddCutscene(jokerPile[0].SetTextureOffset(0));
                             MainGame.AddCutscene(PlaySound(SoundFiles.Boop));
                             MainGame.AddCutscene(ScoreEffect(gameState.lastCard.number, jokerLocation.X, jokerLocation.Y));
-                            MainGame.AddCutscene(MultiplierEffect(gameState.lastCard.number, jokerLocation.X, jokerLocation.Y));
+                            MainGame.AddCutscene(MultiplierEffect(gameState.lastCard.extra, jokerLocation.X, jokerLocation.Y));
                             ConsumeJoker();
                         }
 
@@ -727,6 +727,7 @@ namespace Greed.GUI
                 case PlayerType.EasyAI:
                 case PlayerType.NormalAI:
                 case PlayerType.HardAI:
+                case PlayerType.RandomAI:
                     turnText.text = lines[1];
                     break;
                 case PlayerType.Human:
