@@ -81,7 +81,7 @@ namespace Greed.Tests
                     return;
                 game.RunOneFrame();
             }
-            Assert.Fail("condition not reached in " + max + " frames");
+            Assert.Fail("condition not reached in " + max + " frames, on " + Scene?.GetType().Name + (Scene is Greed.Scenes.MainMenu m ? " menu " + Field<int>(m, "activeMenu") + " cutscenes " + Field<System.Collections.IList>(game, "cutscenes", typeof(MainGame)).Count : ""));
         }
 
         public static T WaitForScene<T>() where T : class, IScene
@@ -90,8 +90,12 @@ namespace Greed.Tests
             return (T)Scene;
         }
 
+        /// <summary>Input is dropped while a scene change plays, so these wait for it to end.</summary>
+        private static bool Transitioning => Field<bool>(game, "transitioning", typeof(MainGame));
+
         public static void Click(Point p)
         {
+            Until(() => !Transitioning);
             Input.Pending = p;
             Until(() => Input.Pending == null);
             Frames(1);
@@ -99,7 +103,7 @@ namespace Greed.Tests
 
         /// <summary>True once no cutscene or scene change is under way.</summary>
         public static bool Idle =>
-            Field<System.Collections.IList>(game, "cutscenes", typeof(MainGame)).Count == 0 && !Field<bool>(game, "transitioning", typeof(MainGame));
+            Field<System.Collections.IList>(game, "cutscenes", typeof(MainGame)).Count == 0 && !Transitioning;
 
         /// <summary>Clicks card index of the start menu's menu once it is dealt.</summary>
         public static void ClickMenu(int menu, int index)
@@ -112,6 +116,7 @@ namespace Greed.Tests
 
         public static void Back()
         {
+            Until(() => !Transitioning);
             Input.BackPending = true;
             Until(() => !Input.BackPending);
             Frames(1);

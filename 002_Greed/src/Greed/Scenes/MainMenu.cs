@@ -81,7 +81,7 @@ namespace Greed.Scenes
 			{
 				(Strings.Menu_CardInfo, ACTION_CARD_INFO, 0), 
 				(Strings.Menu_ReTutorial, ACTION_TUTORIAL, 0),
-				(Strings.Menu_Back, ACTION_MENU, MENU_PLAY),
+				(Strings.Menu_Back, ACTION_MENU, MENU_START),
 			},
 		};
 		
