@@ -228,7 +228,7 @@ namespace Greed.Tests
             for (int i = 0; i < 100 && window == ""; i++)
             {
                 System.Threading.Thread.Sleep(200);
-                window = Run("xdotool", "search --name Greed_Source").Trim();
+                window = Run("xdotool", $"search --pid {game.Id}").Trim();
             }
             Assert.NotEqual("", window);
             System.Threading.Thread.Sleep(3000);
