@@ -114,6 +114,18 @@ namespace Greed.Tests
             Click(new Point(card.X, card.Y));
         }
 
+        /// <summary>Opens Settings from the start menu and waits until it takes clicks.</summary>
+        public static Greed.Scenes.ConfigScene OpenSettings()
+        {
+            ClickMenu(0, 3);
+            var settings = WaitForScene<Greed.Scenes.ConfigScene>();
+            Until(() => Idle);
+            return settings;
+        }
+
+        /// <summary>The control of row i of a settings screen's options.</summary>
+        public static object Option(object scene, int i) => ((System.Runtime.CompilerServices.ITuple)Field<Array>(scene, "options").GetValue(i))[1];
+
         public static void Back()
         {
             Until(() => !Transitioning);

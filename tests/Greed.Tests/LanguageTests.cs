@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Greed.Scenes;
 using Greed_Source.Properties;
 using Main;
@@ -21,10 +20,8 @@ namespace Greed.Tests
             {
                 MainGame.Config.AnimationSpeedIndex = 3;
                 GameHost.WaitForScene<MainMenu>();
-                GameHost.ClickMenu(0, 3);
-                var settings = GameHost.WaitForScene<ConfigScene>();
-                GameHost.Until(() => GameHost.Idle);
-                var language = ((ITuple)GameHost.Field<Array>(settings, "options").GetValue(0))[1];
+                var settings = GameHost.OpenSettings();
+                var language = GameHost.Option(settings, 0);
                 GameHost.Click(GameHost.Field<Drawable>(language, "rightButton").bounds.Center);
                 GameHost.Click(GameHost.Field<Rectangle>(settings, "saveClickbox").Center);
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.CompilerServices;
 using Greed.Scenes;
 using Greed_Source.Properties;
 using Main;
@@ -30,14 +29,11 @@ namespace Greed.Tests
             GameHost.Back();
         }
 
-        /// <summary>The control of row i of a settings screen's options.</summary>
-        private static object Option(object scene, int i) => ((ITuple)GameHost.Field<Array>(scene, "options").GetValue(i))[1];
-
         private static void ClickIn(Rectangle r) => GameHost.Click(r.Center);
 
         private static void ClickOption(object scene, int row, string part, int index = -1)
         {
-            var o = Option(scene, row);
+            var o = GameHost.Option(scene, row);
             ClickIn(index < 0 ? GameHost.Field<Drawable>(o, part).bounds : GameHost.Field<Rectangle[]>(o, part)[index]);
         }
 
@@ -103,17 +99,13 @@ namespace Greed.Tests
             {
                 FromStartMenu();
                 MainGame.Config.PreferredAIDifficulty = 0;
-                GameHost.ClickMenu(0, 3);
-                var settings = GameHost.WaitForScene<ConfigScene>();
-                GameHost.Until(() => GameHost.Idle);
+                var settings = GameHost.OpenSettings();
                 ClickOption(settings, 3, "rightButton");
                 ClickIn(GameHost.Field<Rectangle>(settings, "backClickbox"));
                 GameHost.WaitForScene<MainMenu>();
                 Assert.Equal(0, MainGame.Config.PreferredAIDifficulty);
 
-                GameHost.ClickMenu(0, 3);
-                settings = GameHost.WaitForScene<ConfigScene>();
-                GameHost.Until(() => GameHost.Idle);
+                settings = GameHost.OpenSettings();
                 ClickOption(settings, 1, "clickBoxes", 1);
                 ClickOption(settings, 2, "clickBoxes", 0);
                 ClickOption(settings, 3, "leftButton");
@@ -137,10 +129,8 @@ namespace Greed.Tests
                 FromStartMenu();
                 MainGame.Config.PreferredDeck = 0;
                 MainGame.Config.CustomDeck = 0;
-                GameHost.ClickMenu(0, 3);
-                var settings = GameHost.WaitForScene<ConfigScene>();
-                GameHost.Until(() => GameHost.Idle);
-                ClickIn(GameHost.Field<Rectangle>(Option(settings, 4), "hitbox"));
+                var settings = GameHost.OpenSettings();
+                ClickIn(GameHost.Field<Rectangle>(GameHost.Option(settings, 4), "hitbox"));
                 var editor = GameHost.WaitForScene<DeckScene>();
                 GameHost.Until(() => GameHost.Idle);
 
@@ -193,10 +183,8 @@ namespace Greed.Tests
             GameHost.Run(() =>
             {
                 FromStartMenu();
-                GameHost.ClickMenu(0, 3);
-                var settings = GameHost.WaitForScene<ConfigScene>();
-                GameHost.Until(() => GameHost.Idle);
-                ClickIn(GameHost.Field<Rectangle>(Option(settings, 4), "hitbox"));
+                var settings = GameHost.OpenSettings();
+                ClickIn(GameHost.Field<Rectangle>(GameHost.Option(settings, 4), "hitbox"));
                 GameHost.WaitForScene<DeckScene>();
                 GameHost.Until(() => GameHost.Idle);
                 GameHost.Back();
