@@ -64,6 +64,8 @@ namespace Greed.Tests
             s = State(round: 200, multiplier: 8, mine: 50);
             s.chestJokers[0] = new Card { type = CardType.JokerChest };
             Assert.Equal(GameAction.Chest, GameAI.HardAI(s));
+            // A new round below the stored chest score keeps drawing.
+            Assert.Equal(GameAction.Draw, GameAI.HardAI(State(round: 10, mine: 50)));
             GameAI.Clear();
         }
 

@@ -69,6 +69,16 @@ namespace Greed.Tests
         }
 
         [Fact]
+        public void ACardDiscardedAtOnceIsClickedWhereItLands()
+        {
+            var card = new CardDisplay(new Card());
+            var fling = card.FlingNoPause(new Point(300, 200), 0, 0);
+            while (fling.MoveNext() && fling.Current != CutsceneInstruccion.Stop) { }
+            var box = GameHost.Field<Rectangle>(card, "clickHitbox");
+            Assert.Equal(new Point(300, 200), box.Center);
+        }
+
+        [Fact]
         public void TheSeatsOfALocalGameTakeTurns()
         {
             GameHost.Run(() =>

@@ -68,12 +68,12 @@ namespace Greed.Tests
         }
 
         [Fact]
-        public void ASkipPassesTheTurnWithoutBankingAndKeepsTheMultiplier()
+        public void ASkipPassesTheTurnWithoutBankingAndResetsTheMultiplier()
         {
             Draw(C(CardType.TimesTwo));
             Draw(C(CardType.Number, 5));
             var s = Draw(C(CardType.Skip));
-            Assert.Equal((0ul, 0ul, 1u, 2u, true), (s.currentScore, s.scores[0], s.currentPlayer, s.currentMultiplier, s.playerChanged));
+            Assert.Equal((0ul, 0ul, 1u, 1u, true), (s.currentScore, s.scores[0], s.currentPlayer, s.currentMultiplier, s.playerChanged));
         }
 
         [Fact]

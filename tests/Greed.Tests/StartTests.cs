@@ -24,6 +24,16 @@ namespace Greed.Tests
                 Assert.Equal(6, MainGame.Fonts.Count);
                 Assert.Equal(3, MainGame.Textures.Count);
                 Assert.Equal(5, MainGame.Sounds.Count);
+
+                // A cutscene that keeps yielding SendToLast lets the frame end and goes on in the
+                // next: one frame (a few updates at most) advances it only a few times.
+                int turns = 0;
+                IEnumerator<CutsceneInstruccion> Polling() { while (++turns < 1000) yield return CutsceneInstruccion.SendToLast; }
+                GameHost.Until(() => GameHost.Idle);
+                MainGame.AddCutscene(Polling());
+                GameHost.Frames(1);
+                Assert.InRange(turns, 2, 100);
+                GameHost.Until(() => GameHost.Idle);
             });
         }
 

@@ -244,8 +244,8 @@ public class CardDisplay
             X = destination.X;
             Y = destination.Y;
             angle = endAngle;
-            yield return CutsceneInstruccion.Stop;
             clickHitbox = new Rectangle(X - WIDTH / 2, Y - WIDTH / 2, WIDTH, WIDTH);
+            yield return CutsceneInstruccion.Stop;
         }
 
         clickHitbox = new Rectangle(0, 0, 0, 0);

@@ -140,9 +140,9 @@ namespace Greed
 
             if (highestScore == score)
             {
-                // ulong subtraction wraps if the round score has fallen below the stored chest
-                // score, which makes this comparison true.
-                if(state.currentScore - chestScore > 20 * state.currentMultiplier)
+                // Compared as a sum, since ulong subtraction would wrap when the round score has
+                // fallen below the stored chest score.
+                if(state.currentScore > chestScore + 20 * state.currentMultiplier)
                 {
                     // Stores points in the chest only late in the deck and with a multiplier above
                     // 4; the score is remembered so later turns can subtract it.

@@ -234,8 +234,9 @@ namespace Greed
                             else
                             {
                                 // Skip forfeits the round score and advances the turn without
-                                // banking; unlike Pass, the multiplier is not reset here.
+                                // banking; as with Pass, the multiplier is reset.
                                 state.currentScore = 0;
+                                state.currentMultiplier = 1;
                                 state.playerChanged = true;
                                 state.currentPlayer++;
                                 state.currentPlayer %= playerCount;

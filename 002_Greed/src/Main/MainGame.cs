@@ -158,9 +158,6 @@ namespace Main
 
             Input.Init();
 
-            // InitGame is called twice in a row, so any work it does happens twice.
-            InitGame();
-
             InitGame();
 
             // This reads the back buffer size after InitGame, which may change the preferred size.
@@ -234,11 +231,9 @@ namespace Main
                 Input.ClearInputs();
 
             // While the flip plays, input handling, cutscenes and the scene's Update are all
-            // frozen. Draw also advances this same timer, so the effect runs at about twice the
-            // rate of real time.
+            // frozen. Draw advances its timer.
             if (transitioning)
             {
-                screenTransitionTimer += DeltaTime;
                 return;
             }
 
@@ -250,6 +245,7 @@ namespace Main
             else if(cutscenes.Count > 0)
             {
                 bool wait = false;
+                int sentToLast = 0;
                 // Cutscenes are advanced in order within one frame until one yields WaitForFrame.
                 // Every i-- makes up for a removal so that no entry is skipped.
                 for (int i = 0; i < cutscenes.Count; i++)
@@ -271,12 +267,16 @@ namespace Main
                                 wait = false;
                                 break;
                             // The enumerator is moved to the end of the list, so it will be
-                            // advanced again later in this same loop pass.
+                            // advanced again later in this same loop pass. A pass takes no more
+                            // of these than there are cutscenes, so one that keeps yielding
+                            // SendToLast waits for the next frame instead of looping here.
                             case CutsceneInstruccion.SendToLast:
                                 wait = false;
                                 cutscenes.RemoveAt(i);
                                 cutscenes.Add(cutscene);
                                 i--;
+                                if (++sentToLast > cutscenes.Count)
+                                    i = cutscenes.Count;
                                 break;
                         }
                     }
@@ -622,9 +622,8 @@ namespace Main
             var builder = new StringBuilder();
             foreach (var str in initialLines)
                 builder.AppendLine(str);
-            // AppendLine ends with Environment.NewLine. Removing one character leaves a trailing
-            // '\r' on Windows.
-            builder.Remove(builder.Length - 1, 1);
+            // AppendLine ends with Environment.NewLine, which is removed whole.
+            builder.Remove(builder.Length - Environment.NewLine.Length, Environment.NewLine.Length);
             text = builder.ToString();
             builder.Clear();
             builder = null;

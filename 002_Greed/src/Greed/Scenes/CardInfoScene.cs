@@ -351,7 +351,7 @@ namespace	Greed.Scenes
 				// the card aspect ratio.
 				if ( bounds.Width < spacedWidth * cards.Length )
 				{
-					width = (int)((bounds.Width / UiScale / cards.Length) - 5 * cards.Length);
+					width = (int)((bounds.Width / UiScale / cards.Length) - 5);
 					height = (width * TextureFiles.Cards.height / TextureFiles.Cards.width);
 					spacedWidth = (int)((width + 5) * UiScale);
 					x = bounds.Center.X - spacedWidth * (icons.Length - 1) / 2;
