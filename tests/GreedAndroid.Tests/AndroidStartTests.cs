@@ -72,7 +72,7 @@ namespace GreedAndroid.Tests
         [Fact]
         public void TheResourcesGiveTheIdsThatResourceDesignerHolds()
         {
-            string project = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../001_Greed/src/GreedAndroid"));
+            string project = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/GreedAndroid"));
             string gen = Directory.CreateTempSubdirectory().FullName;
             var aapt = Process.Start("aapt", $"package -f -M {project}/Properties/AndroidManifest.xml -S {project}/Resources -I /usr/share/android-framework-res/framework-res.apk -J {gen}");
             aapt.WaitForExit();
