@@ -95,13 +95,11 @@ namespace Greed
             uint mask = 3;// 0000_0011
             for (int i = 0; i < attributes.Length; i++)
             {
-                // STEP 1: Index + Value
                 index = (int)attributes[i];
                 // The mask picks the two bits at this attribute's offset, and the unsigned shift
                 // brings them down to 0..3.
                 value = ((int)archetype & ((int)mask << index)) >>> index;
 
-                // STEP 2: Adding
                 finalDict[attributes[i]] = value;
             }
 
@@ -123,11 +121,11 @@ namespace Greed
 
             uint[] specialCards = new uint[CARD_TYPES];
 
-            ind = 10; val = ((int)archetype & ((int)mask << ind)) >>> ind;
+            ind = (int)DeckAttribute.Size; val = ((int)archetype & ((int)mask << ind)) >>> ind;
             // Two bits pick the suit count, e.g. 3 players give 6, 3, 12 or 1 suits.
             uint howManySuits = new uint[] { players * 2, players, players * 4, 1 }[val];
 
-            ind = 0;  val = ((int)archetype & ((int)mask << ind)) >>> ind;
+            ind = (int)DeckAttribute.Numbers; val = ((int)archetype & ((int)mask << ind)) >>> ind;
             uint numbers =
                       new uint[] { 1,  1,  6,  1 }[val];
             uint neededForFilling =
@@ -138,10 +136,10 @@ namespace Greed
             if (val == 1 || val == 2)
                 howManySuits *= 2;
 
-            // The bits at 14 choose which operator cards appear; the bits at 2 choose how many,
-            // both scaled by player count.
-            ind = 14; typeVal = ((int)archetype & ((int)mask << ind)) >>> ind;
-            ind = 2;  val = ((int)archetype & ((int)mask << ind)) >>> ind;
+            // The MultiplierType bits choose which operator cards appear; the Multipliers bits
+            // choose how many, both scaled by player count.
+            ind = (int)DeckAttribute.MultiplierType; typeVal = ((int)archetype & ((int)mask << ind)) >>> ind;
+            ind = (int)DeckAttribute.Multipliers; val = ((int)archetype & ((int)mask << ind)) >>> ind;
             switch (typeVal)
             {
                 case 1 /* Low */: 
@@ -157,11 +155,11 @@ namespace Greed
                     break;
             }
 
-            ind = 6;  val = ((int)archetype & ((int)mask << ind)) >>> ind;
+            ind = (int)DeckAttribute.Stops; val = ((int)archetype & ((int)mask << ind)) >>> ind;
             specialCards[(int)CardType.Stop]                     = new uint[] { 4, 2, 8, 0 }[val] * players;
 
-            ind = 16; typeVal = ((int)archetype & ((int)mask << ind)) >>> ind;
-            ind = 4;  val = ((int)archetype & ((int)mask << ind)) >>> ind;
+            ind = (int)DeckAttribute.DividerType; typeVal = ((int)archetype & ((int)mask << ind)) >>> ind;
+            ind = (int)DeckAttribute.Dividers; val = ((int)archetype & ((int)mask << ind)) >>> ind;
             switch (typeVal)
             {
                 case 1: 
@@ -176,8 +174,8 @@ namespace Greed
                     break;
             }
 
-            ind = 18; typeVal = ((int)archetype & ((int)mask << ind)) >>> ind;
-            ind = 8;  val = ((int)archetype & ((int)mask << ind)) >>> ind;
+            ind = (int)DeckAttribute.JokerType; typeVal = ((int)archetype & ((int)mask << ind)) >>> ind;
+            ind = (int)DeckAttribute.Jokers; val = ((int)archetype & ((int)mask << ind)) >>> ind;
             switch (typeVal)
             {
                 case 1:
@@ -194,15 +192,15 @@ namespace Greed
                     break;
             }
 
-            ind = 12; val = ((int)archetype & ((int)mask << ind)) >>> ind;
+            ind = (int)DeckAttribute.Chests; val = ((int)archetype & ((int)mask << ind)) >>> ind;
             // These tables start at zero, so an archetype without these bits adds none of these
             // cards, unlike the tables above.
             specialCards[(int)CardType.Chest]                    = new uint[] { 0, 2, 1, 4 }[val] * players;
 
-            ind = 20; val = ((int)archetype & ((int)mask << ind)) >>> ind;
+            ind = (int)DeckAttribute.Skips; val = ((int)archetype & ((int)mask << ind)) >>> ind;
             specialCards[(int)CardType.Skip]                     = new uint[] { 0, 2, 1, 4 }[val] * players;
 
-            ind = 22; val = ((int)archetype & ((int)mask << ind)) >>> ind;
+            ind = (int)DeckAttribute.AntiJokers; val = ((int)archetype & ((int)mask << ind)) >>> ind;
             specialCards[(int)CardType.AntiJoker]                = new uint[] { 0, 2, 1, 4 }[val] * players;
 
             return new

@@ -63,10 +63,10 @@ namespace Greed.Scenes
 			},
 			new[]
 			{
-				(Strings.Difficulty_Easy, ACTION_PLAY_AI, 0),
-				(Strings.Difficulty_Medium, ACTION_PLAY_AI, 1),
-				(Strings.Difficulty_Hard, ACTION_PLAY_AI, 2),
-				(Strings.Difficulty_Random, ACTION_PLAY_AI, 3),
+				(Strings.Difficulty_Easy, ACTION_PLAY_AI, (int)PlayerType.EasyAI),
+				(Strings.Difficulty_Medium, ACTION_PLAY_AI, (int)PlayerType.NormalAI),
+				(Strings.Difficulty_Hard, ACTION_PLAY_AI, (int)PlayerType.HardAI),
+				(Strings.Difficulty_Random, ACTION_PLAY_AI, (int)PlayerType.RandomAI),
 				(Strings.Menu_Back, ACTION_MENU, MENU_PLAY),
 			},
 			new[]
@@ -244,8 +244,8 @@ namespace Greed.Scenes
 			{
 				int textX = (int) (cardButtons[0].X + (TextureFiles.Cards.height / 2 + 20) * MainGame.Config.UiScale);
 
-				// Index 2 is MENU_CREDITS, whose longer lines use the credits font.
-				SpriteFont font = MainGame.Fonts[activeMenu == 2 ? FontFiles.Credits : FontFiles.Menus];
+				// The credits' longer lines use the credits font.
+				SpriteFont font = MainGame.Fonts[activeMenu == MENU_CREDITS ? FontFiles.Credits : FontFiles.Menus];
 
 				for (int i = 0; i < cardButtons.Count; i++)
 				{

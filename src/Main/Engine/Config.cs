@@ -103,7 +103,7 @@ namespace Main.Engine
 
             // Only the upper bounds are checked, so negative values pass and would throw when used
             // as an index.
-            if (PreferredAIDifficulty >= 4)
+            if (PreferredAIDifficulty >= GameAI.AI_TYPES)
                 PreferredAIDifficulty = 0;
             if (AnimationSpeedIndex >= AnimationSpeedValues.Length)
                 AnimationSpeedIndex = 0;
