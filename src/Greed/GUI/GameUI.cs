@@ -52,7 +52,7 @@ namespace Greed.GUI
             {
                 isText = true,
                 text = "",
-                font = (SpriteFont)FontFiles.GameUI_Small
+                font = FontFiles.GameUI_Small
             };
 
             deck = new Drawable()
@@ -60,7 +60,7 @@ namespace Greed.GUI
                 bounds = new Rectangle(92, MainGame.ScreenHeight / 2,
                 TextureFiles.Decks.width, TextureFiles.Decks.height),
                 pivot = new Vector2(72, 72),
-                texture = (Texture2D)TextureFiles.Decks,
+                texture = TextureFiles.Decks,
                 textureBounds = TextureFiles.Decks.GetRectangle(0),
             };
 
@@ -91,7 +91,7 @@ namespace Greed.GUI
                     isText = true,
                     position = new Vector2(30, 50 + i * 30),
                     text = "0",
-                    font = (SpriteFont)FontFiles.GameUI_Small
+                    font = FontFiles.GameUI_Small
                 };
             }
 
@@ -101,7 +101,7 @@ namespace Greed.GUI
                 isText = true,
                 position = new Vector2(10, 10),
                 text = Properties.Strings.Game_Scores,
-                font = (SpriteFont)FontFiles.GameUI_Small
+                font = FontFiles.GameUI_Small
             }
             };
 
@@ -204,7 +204,7 @@ namespace Greed.GUI
                             // A chest joker is kept only when it matches the current player's
                             // chest joker in the game state. Any other one goes to the discard
                             // pile.
-                            if (gameState.chestJokers[(int)gameState.currentPlayer] == gameState.lastCard)
+                            if (gameState.chestJokers[gameState.currentPlayer] == gameState.lastCard)
                             {
                                 Point returnPile = jokerLocation;
                                 // Each held joker sits 10 px further right and tilted 0.25 rad
@@ -426,7 +426,7 @@ namespace Greed.GUI
             foreach (CardDisplay c in activePile)
                 MainGame.AddCutscene(SwapToDiscard(c));
         }
-        private IEnumerator<CutsceneInstruccion> PlaySound(Main.SoundFiles file)
+        private IEnumerator<CutsceneInstruccion> PlaySound(SoundFiles file)
         {
             file.Play();
             yield return CutsceneInstruccion.Proceed;
@@ -874,7 +874,7 @@ namespace Greed.GUI
         }
 
         //If the animation speed is zero, the alert will be shown only if it is waiting for an input
-        public IEnumerator<CutsceneInstruccion> ShowMessage(string s, bool waitForInput = false, Main.SoundFiles sound = null)
+        public IEnumerator<CutsceneInstruccion> ShowMessage(string s, bool waitForInput = false, SoundFiles sound = null)
         {
             if (MainGame.Config.AnimationSpeed <= 0 && !waitForInput)
                 yield return CutsceneInstruccion.Stop;

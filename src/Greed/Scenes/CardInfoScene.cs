@@ -197,7 +197,7 @@ namespace	Greed.Scenes
 					isText = true,
 					font = font,
 					text = "-",
-					color = Microsoft.Xna.Framework.Color.Yellow,
+					color = Color.Yellow,
 					position = new Vector2(titleX, y + titleSize.Y / 2)
 				};
 

@@ -24,7 +24,7 @@ namespace Greed.Scenes
 
         private Drawable background;
 
-        private Microsoft.Xna.Framework.Rectangle backClickbox, saveClickbox;
+        private Rectangle backClickbox, saveClickbox;
 
         private TextEffect title;
         private TextEffect back, save;
@@ -111,7 +111,7 @@ namespace Greed.Scenes
                     position = new Vector2(10, w + h / 2)
                 };
                 int wid = (int)(g.MeasureString(options[i].Item1).X * MainGame.Config.UiScale);
-                options[i].Item2.Init(new Microsoft.Xna.Framework.Rectangle(20 + wid, w, MainGame.ScreenWidth - 25 - wid, h));
+                options[i].Item2.Init(new Rectangle(20 + wid, w, MainGame.ScreenWidth - 25 - wid, h));
                 w += z;
             }
         }
@@ -134,8 +134,7 @@ namespace Greed.Scenes
             {
                 try
                 {
-                    int sel;
-                    sel = options[CFG_LANG].Item2.GetSelected();
+                    int sel = options[CFG_LANG].Item2.GetSelected();
                     // Index 0 stands for no explicit language and is stored as null.
                     if (sel == 0)
                         MainGame.Config.Language = null;
@@ -239,7 +238,7 @@ namespace Greed.Scenes
             public abstract bool CheckInput();
             public abstract void Draw(List<Drawable> drawables);
             public abstract int GetSelected();
-            public abstract void Init(Microsoft.Xna.Framework.Rectangle bounds);
+            public abstract void Init(Rectangle bounds);
             public abstract void Clear();
         }
 
@@ -264,7 +263,7 @@ namespace Greed.Scenes
             /// <summary>
             /// Arrow cards keep the sheet's aspect ratio at the row height.
             /// </summary>
-            public override void Init(Microsoft.Xna.Framework.Rectangle bounds)
+            public override void Init(Rectangle bounds)
             {
                 var h = bounds.Height;
                 var w = h * TextureFiles.Cards.width / TextureFiles.Cards.height;
@@ -342,7 +341,7 @@ namespace Greed.Scenes
         private class Button : OptionSet
         {
             private Drawable text;
-            private Microsoft.Xna.Framework.Rectangle hitbox;
+            private Rectangle hitbox;
             private Action onClick;
 
             public Button(string txt, Action action)
@@ -384,11 +383,11 @@ namespace Greed.Scenes
             /// <summary>
             /// The hit area is the unscaled text size, centered on the row.
             /// </summary>
-            public override void Init(Microsoft.Xna.Framework.Rectangle bounds)
+            public override void Init(Rectangle bounds)
             {
                 text.position = bounds.Center.ToVector2();
                 Point half = text.pivot.ToPoint();
-                hitbox = new Microsoft.Xna.Framework.Rectangle(
+                hitbox = new Rectangle(
                     bounds.Center.X - half.X, bounds.Center.Y - half.Y,
                     half.X * 2, half.Y * 2);
             }
@@ -400,7 +399,7 @@ namespace Greed.Scenes
             private int selected;
 
             private Drawable[] cards;
-            private Microsoft.Xna.Framework.Rectangle[] clickBoxes;
+            private Rectangle[] clickBoxes;
 
             public CardSet(int selected, params int[] icons)
             {
@@ -410,10 +409,10 @@ namespace Greed.Scenes
 
             public override int GetSelected() => selected;
 
-            public override void Init(Microsoft.Xna.Framework.Rectangle bounds)
+            public override void Init(Rectangle bounds)
             {
                 cards = new Drawable[icons.Length];
-                clickBoxes = new Microsoft.Xna.Framework.Rectangle[icons.Length];
+                clickBoxes = new Rectangle[icons.Length];
                 var h = bounds.Height;
                 // Card width follows the sheet aspect ratio at the row height.
                 var w = h * TextureFiles.Cards.width / TextureFiles.Cards.height;
@@ -432,11 +431,11 @@ namespace Greed.Scenes
                         angle = 0,
                         pivot = o,
                         textureBounds = TextureFiles.Cards.GetRectangle(icons[i]),
-                        bounds = new Microsoft.Xna.Framework.Rectangle(p, var, w, bounds.Height),
+                        bounds = new Rectangle(p, var, w, bounds.Height),
                     };
                     // Because the card is drawn centered on p, the click box is shifted left by w
                     // / 2 to cover it.
-                    clickBoxes[i] = new Microsoft.Xna.Framework.Rectangle(p - w / 2, bounds.Top, w, bounds.Height);
+                    clickBoxes[i] = new Rectangle(p - w / 2, bounds.Top, w, bounds.Height);
 
                     p += mod;
                 }

@@ -381,9 +381,7 @@ namespace Greed.Scenes
                 {
                     // Only the preferred deck is set here; CustomDeck was already updated live by
                     // each CardSet click.
-                    int selectedDeck = deckSelection.GetSelected();
-                    
-                    MainGame.Config.PreferredDeck = selectedDeck;
+                    MainGame.Config.PreferredDeck = deckSelection.GetSelected();
 
                     MainGame.Config.Save();
                     MainGame.ChangeScene<ConfigScene>();

@@ -143,9 +143,7 @@ namespace Greed.Scenes
 				bounds = MainGame.Screen
 			};
 
-			SpriteFont titleFont = MainGame.Fonts[FontFiles.Title];
-
-			titleSize = titleFont.MeasureString(Strings.Title);
+			titleSize = MainGame.Fonts[FontFiles.Title].MeasureString(Strings.Title);
 			title = new TextEffect(0, 0, Strings.Title, FontFiles.Title)
 			{
 				angle = -.1f
