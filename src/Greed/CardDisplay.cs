@@ -52,7 +52,7 @@ public class CardDisplay
     public Drawable Draw()
     {
         int pos = 0;
-        int Width = TextureFiles.Cards.columns;
+        int columns = TextureFiles.Cards.columns;
         // Picks the atlas cell: for specials, the suit's parity picks between two rows, and
         // face-down cards use one of two backs chosen by suit colour.
         if (card.visible)
@@ -64,79 +64,79 @@ public class CardDisplay
                     // Numbers start at 1 in cell 0, so number n of suit s sits at s * columns + n
                     // - 1.
                     pos = (int)card.number - 1;
-                    pos += (int)card.suit * Width;
+                    pos += (int)card.suit * columns;
                     break;
                 }
             case CardType.Stop:
                 {
                     pos = 10;
-                    pos += (int)card.suit % 2 * Width;
+                    pos += (int)card.suit % 2 * columns;
                     break;
                 }
             case CardType.Joker:
                 {
                     pos = 10 + TextureFiles.Cards.columns * 2;
-                    pos += (int)card.suit % 2 * Width;
+                    pos += (int)card.suit % 2 * columns;
                     break;
                 }
             case CardType.TimesTwo:
                 {
                     pos = 11;
-                    pos += (int)card.suit % 2 * Width;
+                    pos += (int)card.suit % 2 * columns;
                     break;
                 }
             case CardType.TimesFour:
                 {
-                    pos = 11 + Width * 2;
-                    pos += (int)card.suit % 2 * Width;
+                    pos = 11 + columns * 2;
+                    pos += (int)card.suit % 2 * columns;
                     break;
                 }
             case CardType.DivideTwo:
                 {
                     pos = 12;
-                    pos += (int)card.suit % 2 * Width;
+                    pos += (int)card.suit % 2 * columns;
                     break;
                 }
             case CardType.DivideFour:
                 {
                     pos = 13;
-                    pos += (int)card.suit % 2 * Width;
+                    pos += (int)card.suit % 2 * columns;
                     break;
                 }
             case CardType.Chest:
                 {
-                    pos = 12 + 2 * (Width);
-                    pos += (int)card.suit % 2 * Width;
+                    pos = 12 + 2 * (columns);
+                    pos += (int)card.suit % 2 * columns;
                     break;
                 }
             case CardType.JokerChest:
                 {
                     pos = 17;
-                    pos += (int)card.suit % 2 * Width;
+                    pos += (int)card.suit % 2 * columns;
                     break;
                 }
             case CardType.JokerMultiplier:
                 {
-                    pos = 18 + 2 * (Width);
-                    pos += (int)card.suit % 2 * Width;
+                    pos = 18 + 2 * (columns);
+                    pos += (int)card.suit % 2 * columns;
                     break;
                 }
             case CardType.Shield:
                 {
-                    pos = 17 + 2 * (Width);
-                    pos += (int)card.suit % 2 * Width;
+                    pos = 17 + 2 * (columns);
+                    pos += (int)card.suit % 2 * columns;
                     break;
                 }
             case CardType.Skip:
                 {
                     pos = 14;
-                    pos += (int)card.suit % 2 * Width;
+                    pos += (int)card.suit % 2 * columns;
                     break;
                 }
             case CardType.AntiJoker:
                 {
-                    pos = 14 + 2 * (Width);
-                    pos += (int)card.suit % 2 * Width;
+                    pos = 14 + 2 * (columns);
+                    pos += (int)card.suit % 2 * columns;
                     break;
                 }
                 case CardType.Icon:

@@ -44,8 +44,8 @@ namespace Greed
             // CARD_TYPES entries.
             for (int c = 1; c < CARD_TYPES; c++)
             {
-                uint q = specialCards[c];
-                for (n = 0; n < q; n++)
+                uint count = specialCards[c];
+                for (n = 0; n < count; n++)
                     cards.Add(
                         new Card
                         {

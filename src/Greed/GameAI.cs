@@ -72,26 +72,26 @@ namespace Greed
         {
             // Fifteen draws against one pass gives a base pass chance of 1 in 16 before deck-based
             // passes are added.
-            List<GameAction> lst = new List<GameAction>() { GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Pass};
+            List<GameAction> actions = new List<GameAction>() { GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Draw, GameAction.Pass};
 
             // More passes are added as the deck empties, so the AI banks more often late in the
             // game.
             for (int i = 0; i < state.deckState; i++)
             {
-                lst.Add(GameAction.Pass);
+                actions.Add(GameAction.Pass);
             }
 
             if (state.jokers[state.currentPlayer] > 0) {
-                lst.Add(GameAction.Joker);
+                actions.Add(GameAction.Joker);
             }
             if(state.chestJokers[state.currentPlayer] != null) {
-                lst.Add(GameAction.Chest);
+                actions.Add(GameAction.Chest);
             }
             if (state.timesTwoJokers[state.currentPlayer] > 0) {
-                lst.Add(GameAction.TimesTwo);
+                actions.Add(GameAction.TimesTwo);
             }
-            GameAction action = lst[Main.MainGame.RNG.Next(lst.Count)];
-            lst.Clear();
+            GameAction action = actions[Main.MainGame.RNG.Next(actions.Count)];
+            actions.Clear();
 
             // Passing with nothing to bank is turned into a draw, so a random pass never wastes a
             // turn.

@@ -301,9 +301,9 @@ namespace Main
             if(transitioning)
             {
                 screenTransitionTimer += DeltaTime;
-                // size is the horizontal scale and size2 the vertical scale of the snapshot. 1
+                // scaleX is the horizontal scale and scaleY the vertical scale of the snapshot. 1
                 // means full screen.
-                double size = 1, size2 = 1;
+                double scaleX = 1, scaleY = 1;
 
                 // The stages are: 0 shrinks both axes to 0.75; 1 squeezes the width to 0 like a
                 // card turning; 2 swaps the scene and waits; 3 widens back to 0.75; 4 grows to
@@ -313,23 +313,23 @@ namespace Main
                     case 0:
                         // The timer is multiplied by 4 so that 0.25 s covers the whole lerp from 1
                         // to 0.75. Going past the end overshoots until the check below clamps it.
-                        size = Extentions.Lerp(1, 0.75, screenTransitionTimer * 4);
-                        size2 = Extentions.Lerp(1, 0.75, screenTransitionTimer * 4);
+                        scaleX = Extentions.Lerp(1, 0.75, screenTransitionTimer * 4);
+                        scaleY = Extentions.Lerp(1, 0.75, screenTransitionTimer * 4);
                         if (screenTransitionTimer > 0.25)
                         {
-                            size = 0.75;
-                            size2 = 0.75;
+                            scaleX = 0.75;
+                            scaleY = 0.75;
                             screenTransitionSection = 1;
                             screenTransitionTimer = 0;
                             SoundFiles.CardDraw.Play();
                         }
                         break;
                     case 1:
-                        size2 = 0.75;
-                        size = Extentions.Lerp(0.75, 0, screenTransitionTimer * 2);
+                        scaleY = 0.75;
+                        scaleX = Extentions.Lerp(0.75, 0, screenTransitionTimer * 2);
                         if (screenTransitionTimer > 0.5)
                         {
-                            size = 1;
+                            scaleX = 1;
                             
                             screenTransitionSection = 2;
                             screenTransitionTimer = 0;
@@ -342,12 +342,12 @@ namespace Main
                             DrawScene();
                             GraphicsDevice.SetRenderTarget(null);
 
-                            size = 0;
+                            scaleX = 0;
                         }
                         break;
                     case 2:
-                        size2 = 0.75;
-                        size = 0;
+                        scaleY = 0.75;
+                        scaleX = 0;
                         // Each waiting frame also resets the timer, so the 0.25 s pause starts
                         // counting only after the wait is over.
                         if (transitionWaiting > 0)
@@ -362,22 +362,22 @@ namespace Main
                         }
                         break;
                     case 3:
-                        size2 = 0.75;
-                        size = Extentions.Lerp(0, 0.75, screenTransitionTimer * 2);
+                        scaleY = 0.75;
+                        scaleX = Extentions.Lerp(0, 0.75, screenTransitionTimer * 2);
                         if (screenTransitionTimer > 0.5)
                         {
-                            size = 0.75;
+                            scaleX = 0.75;
                             screenTransitionTimer = 0;
                             screenTransitionSection = 4;
                         }
                         break;
                     case 4:
-                        size = Extentions.Lerp(0.75, 1, screenTransitionTimer * 4);
-                        size2 = Extentions.Lerp(0.75, 1, screenTransitionTimer * 4);
+                        scaleX = Extentions.Lerp(0.75, 1, screenTransitionTimer * 4);
+                        scaleY = Extentions.Lerp(0.75, 1, screenTransitionTimer * 4);
                         if (screenTransitionTimer > 0.25)
                         {
-                            size = 1;
-                            size2 = 1;
+                            scaleX = 1;
+                            scaleY = 1;
                             transitioning = false;
                             screenTransitionSection = 0;
                             screenTransitionTimer = 0;
@@ -395,9 +395,9 @@ namespace Main
                 GraphicsDevice.Clear(Color.Black);
 
                 spriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null);
-                // The image is kept centred. For example, on an 800 px wide screen with size 0.75,
+                // The image is kept centred. For example, on an 800 px wide screen with scaleX 0.75,
                 // x = 800*0.25/2 = 100 and the width is 600.
-                spriteBatch.Draw(screenTransition, new Rectangle((int)(ScreenWidth * (1 - size)) / 2, (int)(ScreenHeight * (1 - size2)) / 2, (int)(ScreenWidth * size), (int)(ScreenHeight * size2)), Color.White);
+                spriteBatch.Draw(screenTransition, new Rectangle((int)(ScreenWidth * (1 - scaleX)) / 2, (int)(ScreenHeight * (1 - scaleY)) / 2, (int)(ScreenWidth * scaleX), (int)(ScreenHeight * scaleY)), Color.White);
                 spriteBatch.End();
                 return;
             }
@@ -576,18 +576,18 @@ namespace Main
             Vector2 measure;
             // This value is overwritten when width is not zero. When width is 0, no wrapping is
             // done and the lines are only joined again.
-            float maxWidth = font.MeasureString(text).Y;
+            float totalHeight = font.MeasureString(text).Y;
 
             //Wordwrap
             if (width != 0)
             {
-                float maxHieght = 0;
-                maxWidth = 0;
+                float maxWidth = 0;
+                totalHeight = 0;
                 for (int i = 0; i < initialLines.Count; i++)
                 {
                     line = initialLines[i];
                     measure = font.MeasureString(line);
-                    maxWidth += measure.Y;
+                    totalHeight += measure.Y;
                     if (measure.X > width)// para cada frase....
                     {
                         // The search starts at the spot where the line should overflow, worked out
@@ -600,8 +600,8 @@ namespace Main
                             {
                                 string substring = line.Substring(0, x);
                                 measure = font.MeasureString(line);
-                                if (measure.X > maxHieght)
-                                    maxHieght = measure.X;
+                                if (measure.X > maxWidth)
+                                    maxWidth = measure.X;
                                 initialLines.RemoveAt(i);
                                 initialLines.Insert(i, substring);
                                 // The last colour code before the break is carried onto the new
@@ -615,8 +615,8 @@ namespace Main
                             }
                         }
                     }
-                    else if (measure.X > maxHieght)
-                        maxHieght = measure.X;
+                    else if (measure.X > maxWidth)
+                        maxWidth = measure.X;
                 }
             }
             var builder = new StringBuilder();

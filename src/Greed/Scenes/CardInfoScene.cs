@@ -128,7 +128,7 @@ namespace	Greed.Scenes
 			}
 			else
 			{
-				int height2 = TextureFiles.Cards.height / 3;
+				int pageSetHeight = TextureFiles.Cards.height / 3;
 
 				// One block's worth of height is given up to make room for the page selector row.
 				blocks--;
@@ -147,7 +147,7 @@ namespace	Greed.Scenes
 					font = font,
 					text = Props.CustomDeck_Page,
 					pivot = new Vector2(0, titleSize.Y / 2),
-					position = new Vector2(10, y + height2 / 2)
+					position = new Vector2(10, y + pageSetHeight / 2)
 				};
 
 				// Create Sets
@@ -161,9 +161,9 @@ namespace	Greed.Scenes
 
 				this.pageSet = new PageSet(0, setIndexes);
 				this.pageSet.SelectionChanged += ChangePage;
-				this.pageSet.Init(new Rectangle(20 + pageNameWidth, y, ScreenWidth - 25 - pageNameWidth, height2));
+				this.pageSet.Init(new Rectangle(20 + pageNameWidth, y, ScreenWidth - 25 - pageNameWidth, pageSetHeight));
 				
-				y += (int)((height2 + 5) * UiScale);
+				y += (int)((pageSetHeight + 5) * UiScale);
 			}
 
 			// The first page starts out showing entries 0 to blocks-1, and this matches page 0

@@ -73,46 +73,46 @@ namespace Greed.Scenes
 
             // FindSelected falls back to 0 when the stored value is not listed, so a null or
             // unknown language selects the first entry, which Update saves back as null.
-            int a = FindSelected(MainGame.Config.Language, Properties.Strings.LanguageCultures);
-            int b = FindSelected(MainGame.Config.UiScaleIndex, VALS_SCALE);
-            int c = FindSelected(MainGame.Config.AnimationSpeedIndex, VALS_ANIM);
+            int language = FindSelected(MainGame.Config.Language, Properties.Strings.LanguageCultures);
+            int uiScale = FindSelected(MainGame.Config.UiScaleIndex, VALS_SCALE);
+            int animSpeed = FindSelected(MainGame.Config.AnimationSpeedIndex, VALS_ANIM);
 
-            // The animation icons are cell indices into the card sheet, offset by whole rows of d
+            // The animation icons are cell indices into the card sheet, offset by whole rows of
             // columns.
-            var d = TextureFiles.Cards.columns;
+            var columns = TextureFiles.Cards.columns;
             options = new (string, OptionSet)[]
             {
-                (Properties.Strings.Config_Language, new TextSet(Properties.Strings.LanguageNames.Split('\n'), a, FontFiles.GameUI_Small)),
-                (Properties.Strings.Config_UIScale, new CardSet(b, 0, 1, 2, 3, 4)),
-                (Properties.Strings.Config_AnimSpeed, new CardSet(c, d + 16, d + 11, d * 2 + 11, d + 10)),
+                (Properties.Strings.Config_Language, new TextSet(Properties.Strings.LanguageNames.Split('\n'), language, FontFiles.GameUI_Small)),
+                (Properties.Strings.Config_UIScale, new CardSet(uiScale, 0, 1, 2, 3, 4)),
+                (Properties.Strings.Config_AnimSpeed, new CardSet(animSpeed, columns + 16, columns + 11, columns * 2 + 11, columns + 10)),
                 (Properties.Strings.Config_AIDIfficulty, new TextSet(Properties.Strings.Config_AIDifficulty_Values.Split('\n'), MainGame.Config.PreferredAIDifficulty, FontFiles.GameUI_Small)),
                 (Properties.Strings.Config_Deck, new Button(DeckArchetypes.DeckNames[MainGame.Config.PreferredDeck], EditDeck))
             };
 
-            var g = MainGame.Fonts[FontFiles.GameUI_Small];
+            var atrFont = MainGame.Fonts[FontFiles.GameUI_Small];
 
             names = new Drawable[options.Length];
-            Vector2 origin = new Vector2(0, g.MeasureString("A").Y / 2);
-            var h = TextureFiles.Cards.height / 2;
-            var w = 100;
-            // This is the row pitch, scaled by UI size. For example, h = 40 and UiScale = 1.5 give
-            // z = 67.
-            var z = (int)((h + 5) * MainGame.Config.UiScale);
-            // Rows start at y = 100 and move down by z. The control for each row starts 10 px
-            // after its scaled label width.
+            Vector2 origin = new Vector2(0, atrFont.MeasureString("A").Y / 2);
+            var cardSetHeight = TextureFiles.Cards.height / 2;
+            var cursor = 100;
+            // This is the row pitch, scaled by UI size. For example, cardSetHeight = 40 and
+            // UiScale = 1.5 give cursorStep = 67.
+            var cursorStep = (int)((cardSetHeight + 5) * MainGame.Config.UiScale);
+            // Rows start at y = 100 and move down by cursorStep. The control for each row starts
+            // 10 px after its scaled label width.
             for (int i = 0; i < options.Length; i++)
             {
                 names[i] = new Drawable()
                 {
                     isText = true,
-                    font = g,
+                    font = atrFont,
                     text = options[i].Item1,
                     pivot = origin,
-                    position = new Vector2(10, w + h / 2)
+                    position = new Vector2(10, cursor + cardSetHeight / 2)
                 };
-                int wid = (int)(g.MeasureString(options[i].Item1).X * MainGame.Config.UiScale);
-                options[i].Item2.Init(new Rectangle(20 + wid, w, MainGame.ScreenWidth - 25 - wid, h));
-                w += z;
+                int nameWidth = (int)(atrFont.MeasureString(options[i].Item1).X * MainGame.Config.UiScale);
+                options[i].Item2.Init(new Rectangle(20 + nameWidth, cursor, MainGame.ScreenWidth - 25 - nameWidth, cardSetHeight));
+                cursor += cursorStep;
             }
         }
 
@@ -266,31 +266,31 @@ namespace Greed.Scenes
             public override void Init(Rectangle bounds)
             {
                 var h = bounds.Height;
-                var w = h * TextureFiles.Cards.width / TextureFiles.Cards.height;
-                // d is the extra width added by UI scaling. Both arrows are pulled inward by d, so
-                // the scaled cards stay inside the row.
-                int d = (int)(w * MainGame.Config.UiScale) - w;
+                var buttonWidth = h * TextureFiles.Cards.width / TextureFiles.Cards.height;
+                // buttonInset is the extra width added by UI scaling. Both arrows are pulled inward
+                // by it, so the scaled cards stay inside the row.
+                int buttonInset = (int)(buttonWidth * MainGame.Config.UiScale) - buttonWidth;
 
                 leftButton = new Drawable()
                 {
                     texture = TextureFiles.Cards,
                     textureBounds = TextureFiles.Cards.GetRectangle(16 + TextureFiles.Cards.columns * 3),
-                    bounds = new Rectangle(bounds.X + d, bounds.Y, w, h),
+                    bounds = new Rectangle(bounds.X + buttonInset, bounds.Y, buttonWidth, h),
                 };
 
                 rightButton = new Drawable()
                 {
                     texture = TextureFiles.Cards,
                     textureBounds = TextureFiles.Cards.GetRectangle(16 + TextureFiles.Cards.columns * 2),
-                    bounds = new Rectangle(bounds.Right - w - d, bounds.Y, w, h),
+                    bounds = new Rectangle(bounds.Right - buttonWidth - buttonInset, bounds.Y, buttonWidth, h),
                 };
-                var g = MainGame.Fonts[font];
+                var atrFont = MainGame.Fonts[font];
                 text = new Drawable()
                 {
                     isText = true,
-                    font = g,
+                    font = atrFont,
                     text = options[selected],
-                    pivot = g.MeasureString(options[selected]) / 2,
+                    pivot = atrFont.MeasureString(options[selected]) / 2,
                     position = bounds.Center.ToVector2()
                 };
             }
@@ -415,29 +415,29 @@ namespace Greed.Scenes
                 clickBoxes = new Rectangle[icons.Length];
                 var h = bounds.Height;
                 // Card width follows the sheet aspect ratio at the row height.
-                var w = h * TextureFiles.Cards.width / TextureFiles.Cards.height;
-                var o = new Vector2(TextureFiles.Cards.width / 2, TextureFiles.Cards.height / 2);
-                var var = bounds.Center.Y;
-                // mod is the scaled spacing between card centers.
-                var mod = (int)((w + 5) * MainGame.Config.UiScale);
+                var cardWidth = h * TextureFiles.Cards.width / TextureFiles.Cards.height;
+                var origin = new Vector2(TextureFiles.Cards.width / 2, TextureFiles.Cards.height / 2);
+                var y = bounds.Center.Y;
+                // spacing is the scaled spacing between card centers.
+                var spacing = (int)((cardWidth + 5) * MainGame.Config.UiScale);
                 // The first card center is placed so the whole set is centered. For example, 5
-                // icons with mod = 60 start at Center.X - 120.
-                var p = bounds.Center.X - mod * (icons.Length - 1) / 2;
+                // icons with spacing = 60 start at Center.X - 120.
+                var x = bounds.Center.X - spacing * (icons.Length - 1) / 2;
                 for (int i = 0; i < cards.Length; i++)
                 {
                     cards[i] = new Drawable()
                     {
                         texture = TextureFiles.Cards,
                         angle = 0,
-                        pivot = o,
+                        pivot = origin,
                         textureBounds = TextureFiles.Cards.GetRectangle(icons[i]),
-                        bounds = new Rectangle(p, var, w, bounds.Height),
+                        bounds = new Rectangle(x, y, cardWidth, bounds.Height),
                     };
-                    // Because the card is drawn centered on p, the click box is shifted left by w
-                    // / 2 to cover it.
-                    clickBoxes[i] = new Rectangle(p - w / 2, bounds.Top, w, bounds.Height);
+                    // Because the card is drawn centered on x, the click box is shifted left by
+                    // cardWidth / 2 to cover it.
+                    clickBoxes[i] = new Rectangle(x - cardWidth / 2, bounds.Top, cardWidth, bounds.Height);
 
-                    p += mod;
+                    x += spacing;
                 }
 
                 // The selected card is shown tilted and outlined. The constructor's selected value

@@ -110,7 +110,7 @@ namespace Greed.Scenes
             #endregion
 
             #region Config Options
-            int size = TextureFiles.Cards.columns;
+            int columns = TextureFiles.Cards.columns;
             SpriteFont atrFont = MainGame.Fonts[FontFiles.GameUI_Small];
             Vector2 origin = new Vector2(0, atrFont.MeasureString("A").Y / 2);
 
@@ -135,40 +135,40 @@ namespace Greed.Scenes
             options = new (string name, OptionSet option)[]
             {
                 (name: Properties.Strings.CustomDeck_Size,
-                option: new CardSet(DeckAttribute.Size, 0, 16 + size, 12 + size, 11)),
+                option: new CardSet(DeckAttribute.Size, 0, 16 + columns, 12 + columns, 11)),
 
                 (name: Properties.Strings.CustomDeck_Numbers,
-                option: new CardSet(DeckAttribute.Numbers, 0, 16 + size, 16 + size * 3, 16 + size * 2)),
+                option: new CardSet(DeckAttribute.Numbers, 0, 16 + columns, 16 + columns * 3, 16 + columns * 2)),
 
                 (name: Properties.Strings.CustomDeck_Multipliers,
-                option: new CardSet(DeckAttribute.Multipliers, 0, 16 + size, 12 + size, 11, 10 + size)),
+                option: new CardSet(DeckAttribute.Multipliers, 0, 16 + columns, 12 + columns, 11, 10 + columns)),
 
                 (name: Properties.Strings.CustomDeck_Type,
-                option: new CardSet(DeckAttribute.MultiplierType, 0, 11 + size, 16 + size * 2, 11 + size * 3)),
+                option: new CardSet(DeckAttribute.MultiplierType, 0, 11 + columns, 16 + columns * 2, 11 + columns * 3)),
 
                 (name: Properties.Strings.CustomDeck_Dividers,
-                option: new CardSet(DeckAttribute.Dividers, 0, 16 + size, 12 + size, 11, 10 + size)),
+                option: new CardSet(DeckAttribute.Dividers, 0, 16 + columns, 12 + columns, 11, 10 + columns)),
 
                 (name: Properties.Strings.CustomDeck_Type,
-                option: new CardSet(DeckAttribute.DividerType, 0, 12 + size, 16 + size * 2, 13 + size)),
+                option: new CardSet(DeckAttribute.DividerType, 0, 12 + columns, 16 + columns * 2, 13 + columns)),
 
                 (name: Properties.Strings.CustomDeck_Stops,
-                option: new CardSet(DeckAttribute.Stops, 0, 16 + size, 12 + size, 11, 10 + size)),
+                option: new CardSet(DeckAttribute.Stops, 0, 16 + columns, 12 + columns, 11, 10 + columns)),
 
                 (name: Properties.Strings.CustomDeck_Jokers,
-                option: new CardSet(DeckAttribute.Jokers, 0, 16 + size, 12 + size, 11, 10 + size)),
+                option: new CardSet(DeckAttribute.Jokers, 0, 16 + columns, 12 + columns, 11, 10 + columns)),
                 
                 (name: Properties.Strings.CustomDeck_Type,
-                option: new CardSet(DeckAttribute.JokerType, 0, 10 + size * 2, 18 + size, 17 + size * 2, 18 + size * 3)),
+                option: new CardSet(DeckAttribute.JokerType, 0, 10 + columns * 2, 18 + columns, 17 + columns * 2, 18 + columns * 3)),
 
                 (name: Properties.Strings.CustomDeck_Chests,
-                option: new CardSet(DeckAttribute.Chests, 0, 10 + size, 16 + size, 12 + size, 11)),
+                option: new CardSet(DeckAttribute.Chests, 0, 10 + columns, 16 + columns, 12 + columns, 11)),
 
                 (name: Properties.Strings.CustomDeck_Skips,
-                option: new CardSet(DeckAttribute.Skips, 0, 10 + size, 16 + size, 12 + size, 11)),
+                option: new CardSet(DeckAttribute.Skips, 0, 10 + columns, 16 + columns, 12 + columns, 11)),
 
                 (name: Properties.Strings.CustomDeck_Antis,
-                option: new CardSet(DeckAttribute.AntiJokers, 0, 10 + size, 16 + size, 12 + size, 11)),
+                option: new CardSet(DeckAttribute.AntiJokers, 0, 10 + columns, 16 + columns, 12 + columns, 11)),
             };
 
             // Every entry is built as a CardSet, so this cast holds for the whole array.
@@ -731,7 +731,7 @@ namespace Greed.Scenes
             {
                 //Determining the ratio of card width to height, and the spacing between cards.
                 int cardWidth = bounds.Height * TextureFiles.Cards.width / TextureFiles.Cards.height;
-                int height = bounds.Center.Y;
+                int y = bounds.Center.Y;
                 int spacing = (int)((cardWidth + 5) * MainGame.Config.UiScale);
 
                 // Centres the row on the bounds: the first card sits half the total spacing left
@@ -741,7 +741,7 @@ namespace Greed.Scenes
                 {
                     // Card bounds are positioned by their centre pivot, so the click box is
                     // shifted left by half a card to match.
-                    cards[index].bounds = new Rectangle(x, height, cardWidth, bounds.Height);
+                    cards[index].bounds = new Rectangle(x, y, cardWidth, bounds.Height);
                     clickBoxes[index] = new Rectangle(x - cardWidth / 2, bounds.Top, cardWidth, bounds.Height);
                     x += spacing;
                 }
